@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class RectReset : MonoBehaviour {
+
+	// Use this for initialization
+	void Start ()
+    {
+        RectTransform rect = gameObject.GetComponent<RectTransform>();
+        rect.transform.localPosition = new Vector3(0, 0, 0);
+        rect.sizeDelta= new Vector2(Screen.width, Screen.height);
+    }
+	
+	// Update is called once per frame
+	void Update ()
+    {
+        RectTransform rect = gameObject.GetComponent<RectTransform>();
+        rect.transform.localPosition = new Vector3(0, 0, 0);
+        rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+    }
+}
