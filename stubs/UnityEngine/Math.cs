@@ -107,7 +107,11 @@ namespace UnityEngine
             }
         }
 
-        static float degrees(double radians) => (float)((radians * 180 / Math.PI % 360 + 360) % 360);
+        static float degrees(double radians)
+        {
+            float degrees = (float)((radians * 180 / Math.PI % 360 + 360) % 360);
+            return degrees == 360 ? 0 : degrees;
+        }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
