@@ -19,5 +19,6 @@ public class DeviceSelector : MonoBehaviour
 
     public void next()
     {
+        processManager.stateComplete(ConfigState.GET_WEBCAM);
     }
 }
