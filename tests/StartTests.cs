@@ -5,21 +5,36 @@ using Xunit;
 // The engine's state is static: one test at a time, each on a fresh scene.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class StartTests
+public static class Play
 {
-    /// <summary>A fresh scene after its first frame, driven by the example's commands.</summary>
-    public static Session start()
+    /// <summary>A fresh scene after its first frame, then the example's commands, ';' between them.</summary>
+    public static Session start(string commands = "") => new Session(TextWriter.Null).then(commands);
+
+    public static Session then(this Session session, string commands)
     {
-        Session session = new Session(TextWriter.Null);
-        Player.RunFrame();
+        if (Time.frameCount == 0)
+        {
+            Player.RunFrame();
+        }
+        foreach (string command in commands.Split(';'))
+        {
+            session.run(command);
+        }
         return session;
     }
 
+    public static float round(float value) => (float)System.Math.Round(value, 3);
+
+    /// <summary>An angle in degrees as -180..180, rounded.</summary>
+    public static float angle(float degrees) => round(((degrees % 360) + 540) % 360 - 180);
+}
+
+public class StartTests
+{
     [Fact]
     public void startsAtWebcamStepWithPanelsHidden()
     {
-        Session session = start();
-        session.run("frames 2");
+        Session session = Play.start("frames 2");
         Assert.Equal(ConfigState.GET_WEBCAM, session.scene.processManager.currentState);
         Assert.False(session.scene.instructionPanel.activeSelf);
         Assert.False(session.scene.controllerSelect.activeSelf);
