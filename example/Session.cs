@@ -154,7 +154,19 @@ public class Session
             foreach (RawImage image in shown.components.OfType<RawImage>().Where(i => i.texture is WebCamTexture webcam && webcam.isPlaying))
             {
                 WebCamTexture webcam = (WebCamTexture)image.texture;
-                output.WriteLine("webcam " + name + ": " + webcam.deviceName + " " + webcam.requestedWidth + "x" + webcam.requestedHeight + ", size " + ((RectTransform)shown.transform).sizeDelta.x + "x" + ((RectTransform)shown.transform).sizeDelta.y);
+                output.WriteLine("webcam " + name + ": " + webcam.deviceName + " " + webcam.requestedWidth + "x" + webcam.requestedHeight);
+            }
+            if (shown.transform is RectTransform box && box.sizeDelta.x != 0)
+            {
+                output.WriteLine("size " + name + ": " + box.sizeDelta.x + "x" + box.sizeDelta.y);
+            }
+            foreach (Renderer body in shown.components.OfType<Renderer>().Where(r => r.material.shader))
+            {
+                output.WriteLine("faded " + name + ": " + body.material.shader.name + ", alpha " + body.material.color.a.ToString("0.###", CultureInfo.InvariantCulture));
+            }
+            if (shown.name.EndsWith("(Clone)"))
+            {
+                output.WriteLine("thrown " + name + ": at " + format(shown.transform.position) + (shown.GetComponent<FixedJoint>() ? ", held" : ", velocity " + format(shown.GetComponent<Rigidbody>().velocity)));
             }
         }
         foreach (var label in GUI.labels)
