@@ -62,29 +62,19 @@ public class SteamVR_Controller
             touched = state.touched;
         }
 
-        public bool GetPressDown(ulong buttonMask)
+        /// <summary>Whether the buttons in the mask went down (or up) since the frame before.</summary>
+        bool changed(bool touch, ulong buttonMask, bool down)
         {
             update();
-            return (pressed & buttonMask) != 0 && (lastPressed & buttonMask) == 0;
+            bool now = ((touch ? touched : pressed) & buttonMask) != 0;
+            bool before = ((touch ? lastTouched : lastPressed) & buttonMask) != 0;
+            return now == down && before != down;
         }
 
-        public bool GetPressUp(ulong buttonMask)
-        {
-            update();
-            return (pressed & buttonMask) == 0 && (lastPressed & buttonMask) != 0;
-        }
-
-        public bool GetTouchDown(ulong buttonMask)
-        {
-            update();
-            return (touched & buttonMask) != 0 && (lastTouched & buttonMask) == 0;
-        }
-
-        public bool GetTouchUp(ulong buttonMask)
-        {
-            update();
-            return (touched & buttonMask) == 0 && (lastTouched & buttonMask) != 0;
-        }
+        public bool GetPressDown(ulong buttonMask) => changed(false, buttonMask, true);
+        public bool GetPressUp(ulong buttonMask) => changed(false, buttonMask, false);
+        public bool GetTouchDown(ulong buttonMask) => changed(true, buttonMask, true);
+        public bool GetTouchUp(ulong buttonMask) => changed(true, buttonMask, false);
 
         public bool GetPressDown(EVRButtonId buttonId) => GetPressDown(1ul << (int)buttonId);
         public bool GetPressUp(EVRButtonId buttonId) => GetPressUp(1ul << (int)buttonId);
