@@ -7,8 +7,6 @@ using static Play;
 /// <summary>The scene's behaviours: job 15.</summary>
 public class BehaviourTests
 {
-    static GameObject named(string name) => Player.objects.First(o => o.name == name);
-
     static string round(Vector3 v) => string.Join(" ", new[] { v.x, v.y, v.z }.Select(Play.round));
 
     [Fact]

@@ -62,7 +62,7 @@ public class PanelTests
     public void connectionMonitorWarnsWhileTimeStandsStillAndFindsTheDevicesAgain()
     {
         Session session = start("pause;frames 2");
-        GameObject warning = Player.objects.First(o => o.name == "ConnectionWarning");
+        GameObject warning = named("ConnectionWarning");
         Assert.False(warning.activeSelf);
 
         session.then("resume;" + Found + ";pause;frames 2");

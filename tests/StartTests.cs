@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,9 @@ public static class Play
         }
         return session;
     }
+
+    /// <summary>The object of that name, shown or not.</summary>
+    public static GameObject named(string name) => Player.objects.First(o => o.name == name);
 
     public static float round(float value) => (float)System.Math.Round(value, 3);
 

@@ -17,7 +17,7 @@ public class WizardTests
     public const string Adjusting = Marking + ";pose 1 1 1 5;press 1 Grip;release 1 Grip;pose 1 -1 2 7;press 1 Grip;release 1 Grip;"
         + "press 1 Trigger;release 1 Trigger";
 
-    public static Text text(string name) => Player.objects.First(o => o.name == name).GetComponent<Text>();
+    public static Text text(string name) => named(name).GetComponent<Text>();
 
     static ProcessManager manager(Session session) => session.scene.processManager;
 
