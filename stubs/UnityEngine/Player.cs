@@ -69,7 +69,10 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<Behaviour> live() => objects.SelectMany(o => o.components.OfType<Behaviour>()).ToList().Where(b => b.isActiveAndEnabled);
+        /// <summary>A snapshot of every behaviour, so messages may add or remove objects.</summary>
+        static List<Behaviour> behaviours() => objects.SelectMany(o => o.components.OfType<Behaviour>()).ToList();
+
+        static IEnumerable<Behaviour> live() => behaviours().Where(b => b.isActiveAndEnabled);
 
         static void sendAll(string message)
         {
@@ -86,7 +89,7 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (Behaviour behaviour in objects.SelectMany(o => o.components.OfType<Behaviour>()).ToList())
+            foreach (Behaviour behaviour in behaviours())
             {
                 bool on = behaviour.isActiveAndEnabled;
                 if (on && !behaviour.running)
