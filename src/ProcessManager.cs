@@ -109,7 +109,7 @@ public class ProcessManager : MonoBehaviour
     /// <summary>
     /// In auto mode this succeeds only once both named controller objects exist. In manual mode it
     /// copies the device indices picked into trackedDeviceOne and trackedDeviceTwo onto the found
-    /// controllers.
+    /// controllers, once both named controller objects exist.
     /// </summary>
     private void waitForTwoControllers()
     {
@@ -138,7 +138,8 @@ public class ProcessManager : MonoBehaviour
                 controllerSelect.SetActive(true);
             }
             // EIndex.None means that device has not been picked yet.
-            if (trackedDeviceOne.index != SteamVR_TrackedObject.EIndex.None && trackedDeviceTwo.index != SteamVR_TrackedObject.EIndex.None)
+            if (trackedDeviceOne.index != SteamVR_TrackedObject.EIndex.None && trackedDeviceTwo.index != SteamVR_TrackedObject.EIndex.None
+                && leftController != null && rightController != null)
             {
                 leftController.index = trackedDeviceOne.index;
                 rightController.index = trackedDeviceTwo.index;

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,6 +63,27 @@ public class WizardTests
         Assert.Equal(SteamVR_TrackedObject.EIndex.Device1, session.scene.rightController.GetComponent<SteamVR_TrackedObject>().index);
         Assert.Equal(ConfigState.IDENTIFY_CONTROLLERS, manager(session).currentState);
         Assert.False(session.scene.controllerSelect.activeSelf);
+    }
+
+    [Fact]
+    public void manualSelectionWaitsForTheRigControllersWithoutFailing()
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Session session = start("connect 1 VIVE-C A;connect 2 Tracker B;click ProcessManager autoSelectToggle false;"
+                + "click StartMenu next;pick RightDropdown 1;click ControllerSelect done;frames 2");
+            Assert.Equal(ConfigState.WAIT_FOR_CONTROLLERS, manager(session).currentState);
+            session.then("connect 1 VIVE-C A left;connect 2 Tracker B right");
+            Assert.Equal(ConfigState.IDENTIFY_CONTROLLERS, manager(session).currentState);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
