@@ -25,4 +25,8 @@ public class ResizeWithParentCamera : MonoBehaviour
         Vector2 screenSize = targetSize * camera.rect.width;
         ((RectTransform)transform).sizeDelta = screenSize;
     }
+    private void OnDestroy()
+    {
+        webcamTexture.Stop();
+    }
 }

@@ -18,4 +18,12 @@ public class WebcamDisplay : MonoBehaviour
         rawimage.material.mainTexture = webcamTexture;
         webcamTexture.Play();
     }
+
+    private void OnDestroy()
+    {
+        if (webcamTexture != null)
+        {
+            webcamTexture.Stop();
+        }
+    }
 }

@@ -57,6 +57,8 @@ namespace UnityEngine
         }
 
         public void Play() => isPlaying = true;
+
+        public void Stop() => isPlaying = false;
     }
 
     /// <summary>Keeps its properties by name; color is "_Color" and mainTexture "_MainTex".</summary>

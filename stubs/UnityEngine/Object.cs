@@ -115,6 +115,10 @@ namespace UnityEngine
         internal override void remove()
         {
             base.remove();
+            foreach (Behaviour behaviour in components.OfType<Behaviour>().Where(b => b.awoken))
+            {
+                Player.send(behaviour, "OnDestroy");
+            }
             Player.objects.Remove(this);
             transform.parent?.children.Remove(transform);
             foreach (Transform child in transform.children.ToList())

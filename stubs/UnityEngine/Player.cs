@@ -107,7 +107,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the message's method if the behaviour has one; an exception is logged, as Unity does.</summary>
-        static void send(Behaviour behaviour, string message)
+        internal static void send(Behaviour behaviour, string message)
         {
             MethodInfo method = behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             try
