@@ -176,7 +176,7 @@ public class Session
         Transform camera = scene.monitorCamera.transform;
         Rect rect = scene.monitorCamera.rect;
         output.WriteLine("camera: position " + format(camera.position) + " rotation " + format(camera.eulerAngles) + " fov " + scene.monitorCamera.fieldOfView.ToString("0.##", CultureInfo.InvariantCulture)
-            + " rect (" + string.Join(", ", new[] { rect.x, rect.y, rect.width, rect.height }.Select(v => v.ToString("0.###", CultureInfo.InvariantCulture))) + ")");
+            + " rect " + format(rect.x, rect.y, rect.width, rect.height));
         output.WriteLine("clipboard: " + GUIUtility.systemCopyBuffer.TrimEnd().Replace("\n", " | "));
         for (int i = 0; i < VRRuntime.devices.Length; i++)
         {
@@ -188,5 +188,7 @@ public class Session
         }
     }
 
-    static string format(Vector3 v) => "(" + string.Join(", ", new[] { v.x, v.y, v.z }.Select(f => f.ToString("0.###", CultureInfo.InvariantCulture))) + ")";
+    static string format(Vector3 v) => format(v.x, v.y, v.z);
+
+    static string format(params float[] values) => "(" + string.Join(", ", values.Select(f => f.ToString("0.###", CultureInfo.InvariantCulture))) + ")";
 }
