@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,12 +24,7 @@ public class PanelTests
         session.then("click InstructionPanel showHidePanel");
         Assert.Equal(-76.5f, ((RectTransform)session.scene.instructionPanel.transform).anchoredPosition.y);
 
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        session.then("click InstructionPanel openGuide");
-        Console.SetOut(console);
-        Assert.Equal("open URL: https://guide.example/identify", printed.ToString().Trim());
+        Assert.Equal("open URL: https://guide.example/identify", session.printed("click InstructionPanel openGuide").Trim());
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +23,23 @@ public static class Play
             session.run(command);
         }
         return session;
+    }
+
+    /// <summary>Runs the commands and answers what the engine printed meanwhile (Debug.Log, OpenURL).</summary>
+    public static string printed(this Session session, string commands)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            session.then(commands);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
     }
 
     /// <summary>The object of that name, shown or not.</summary>

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -68,22 +66,13 @@ public class WizardTests
     [Fact]
     public void manualSelectionWaitsForTheRigControllersWithoutFailing()
     {
-        StringWriter log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            Session session = start("connect 1 VIVE-C A;connect 2 Tracker B;click ProcessManager autoSelectToggle false;"
-                + "click StartMenu next;pick RightDropdown 1;click ControllerSelect done;frames 2");
-            Assert.Equal(ConfigState.WAIT_FOR_CONTROLLERS, manager(session).currentState);
-            session.then("connect 1 VIVE-C A left;connect 2 Tracker B right");
-            Assert.Equal(ConfigState.IDENTIFY_CONTROLLERS, manager(session).currentState);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.DoesNotContain("Exception", log.ToString());
+        Session session = start();
+        string log = session.printed("connect 1 VIVE-C A;connect 2 Tracker B;click ProcessManager autoSelectToggle false;"
+            + "click StartMenu next;pick RightDropdown 1;click ControllerSelect done;frames 2");
+        Assert.Equal(ConfigState.WAIT_FOR_CONTROLLERS, manager(session).currentState);
+        log += session.printed("connect 1 VIVE-C A left;connect 2 Tracker B right");
+        Assert.Equal(ConfigState.IDENTIFY_CONTROLLERS, manager(session).currentState);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
