@@ -21,7 +21,7 @@ public class AspectRatioLock : MonoBehaviour {
             return;
         lastAspect = currentAspect;
 
-        float targetAspect = (float)RatioWidth / (float)RatioHeight; //calculation for scaling down camera if neccessary
+        float targetAspect = RatioWidth / RatioHeight; //calculation for scaling down camera if neccessary
         float heightRatio = currentAspect / targetAspect;
 
         Camera camera = GetComponent<Camera>();

@@ -83,8 +83,8 @@ public class ControllerSelector : MonoBehaviour
             return;
         }
 
-        trackedDeviceOne.SetDeviceIndex((int)deviceNames[leftController.options[leftController.value].text]);
-        trackedDeviceTwo.SetDeviceIndex((int)deviceNames[rightController.options[rightController.value].text]);
+        trackedDeviceOne.SetDeviceIndex(deviceNames[leftController.options[leftController.value].text]);
+        trackedDeviceTwo.SetDeviceIndex(deviceNames[rightController.options[rightController.value].text]);
     }
 
     void showError()

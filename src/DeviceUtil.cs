@@ -67,7 +67,6 @@ public static class DeviceUtil
     public static ulong GetTrackedDeviceUInt64(uint deviceId, Valve.VR.ETrackedDeviceProperty property)
     {
         var error = Valve.VR.ETrackedPropertyError.TrackedProp_Success;
-        var capactiy = SteamVR.instance.hmd.GetUint64TrackedDeviceProperty(deviceId, property, ref error);
-        return capactiy;
+        return SteamVR.instance.hmd.GetUint64TrackedDeviceProperty(deviceId, property, ref error);
     }
 }
