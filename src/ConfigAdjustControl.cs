@@ -5,7 +5,7 @@ public class ConfigAdjustControl : MonoBehaviour {
     public ProcessManager processManager;
 
     //control rotation with the trigger
-    private static readonly Vector3 CENTER = new Vector3(0,0,0); //pretty incosistent, but no where near the playing area range
+    private static readonly Vector3 CENTER = Vector3.zero; //pretty incosistent, but no where near the playing area range
     private Vector3 rotationStartingControllerEuler;
     private Vector3 rotationStartingCameraEuler;
     private bool isRotating = false;

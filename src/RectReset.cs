@@ -6,7 +6,7 @@ public class RectReset : MonoBehaviour {
 	void Start ()
     {
         RectTransform rect = gameObject.GetComponent<RectTransform>();
-        rect.transform.localPosition = new Vector3(0, 0, 0);
+        rect.transform.localPosition = Vector3.zero;
         rect.sizeDelta= new Vector2(Screen.width, Screen.height);
     }
 	
@@ -14,7 +14,7 @@ public class RectReset : MonoBehaviour {
 	void Update ()
     {
         RectTransform rect = gameObject.GetComponent<RectTransform>();
-        rect.transform.localPosition = new Vector3(0, 0, 0);
+        rect.transform.localPosition = Vector3.zero;
         rect.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
 }
