@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>The scene's behaviours: job 15.</summary>
+/// <summary>The scene's behaviours.</summary>
 public class BehaviourTests
 {
     static string round(Vector3 v) => string.Join(" ", new[] { v.x, v.y, v.z }.Select(Play.round));

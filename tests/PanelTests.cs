@@ -6,7 +6,7 @@ using Xunit;
 using static Play;
 using static WizardTests;
 
-/// <summary>Instruction panel, notification, aspect lock, connection monitor and device calls: jobs 10 to 14.</summary>
+/// <summary>Instruction panel, notification, aspect lock, connection monitor and device calls.</summary>
 public class PanelTests
 {
     static string rect(Rect r) => string.Join(" ", new[] { r.x, r.y, r.width, r.height }.Select(round));

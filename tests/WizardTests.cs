@@ -5,7 +5,7 @@ using Valve.VR;
 using Xunit;
 using static Play;
 
-/// <summary>The wizard's steps, jobs 2 to 9, run from the start menu as a user would.</summary>
+/// <summary>The wizard's steps, run from the start menu as a user would.</summary>
 public class WizardTests
 {
     /// <summary>Automatic search: device 1 is the left controller, at the origin, 2 the right one.</summary>
